@@ -1,0 +1,10 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Empty Unity component base with no members; subclasses supply any native ad behaviour.
+/// </summary>
+public abstract class AbstractNativeAd : MonoBehaviour
+{
+    
+}
