@@ -55,9 +55,7 @@ namespace SoltaVex.FarmingGame
 
 	    public bool adsSupported
 	    {
-	        // Always true, so the _adsSupported flag set on failures never changes the checks that
-	        // read this property.
-	        get { return true; }
+	        get { return _adsSupported; }
 	    }
 	    
 	    public bool adsInitialized
@@ -201,6 +199,11 @@ namespace SoltaVex.FarmingGame
 				{
 					_adRequestedWhenGDPRConsentFlowStarted = adUnitId;
 					EnforceGDPRIfNecessary();
+					// A flow that finished at once, with no dialog, lets the stored request go ahead now
+					if (_gdprConsentState == GDPRConsentState.Finished)
+					{
+						RequestAdDelayedByGDPRConsentFlow();
+					}
 					return;
 				}
 				

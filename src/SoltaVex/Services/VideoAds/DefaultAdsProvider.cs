@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections;
 using SoltaVex.Core;
-using SoltaVex.Core.Extensions;
 
 namespace SoltaVex.Services.VideoAds
 {

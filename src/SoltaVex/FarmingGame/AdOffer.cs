@@ -1,0 +1,7 @@
+namespace SoltaVex.FarmingGame
+{
+    public class AdOffer
+    {
+        public AwardData awardData;
+    }
+}

@@ -1,0 +1,8 @@
+namespace SoltaVex.FarmingGame
+{
+    public class AwardData
+    {
+        public int quantity;
+        public string item;
+    }
+}

@@ -1,0 +1,7 @@
+namespace SoltaVex.FarmingGame
+{
+    public class PlayerInfo
+    {
+        public AdOfferManager adOfferManager = new AdOfferManager();
+    }
+}

@@ -1,0 +1,7 @@
+namespace SoltaVex.Services.VideoAds
+{
+    public enum CompletionStatus
+    {
+        FULL_PLAYBACK_COMPLETION
+    }
+}
