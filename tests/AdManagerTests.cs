@@ -157,8 +157,10 @@ public class AdManagerTests : IDisposable
         ads.ForceGDPRApplicable();
         Assert.True(ads.NeedsGDPRConsentFlow());
         bool? consentFlowNeededAtLoad = null;
-        ads.adRequestSucceeded += adUnitId => consentFlowNeededAtLoad = ads.NeedsGDPRConsentFlow();
+        ads.adRequestSucceeded += adUnitId => consentFlowNeededAtLoad ??= ads.NeedsGDPRConsentFlow();
 
+        ads.RequestRewardedVideo();
+        // Asked again while the dialog is still loading: this waits for consent too.
         ads.RequestRewardedVideo();
         Host.RunFrames(6);
         Assert.Equal(MoPubBase.Consent.Status.Consented, MoPubSimulation.ConsentStatus);

@@ -25,7 +25,7 @@ public class GrayscaleImageTests
         Material copy = first.GetComponent<CanvasRenderer>().GetMaterial(0);
         Assert.NotSame(shared, copy);
         Assert.Equal(0.3f, copy.GetFloat("_GrayscaleAmount"));
-        Assert.Same(shared, first.GetComponent<Image>().material);
+        Assert.Same(copy, first.GetComponent<Image>().material);
 
         first.amount = 0.8f;
         Host.RunFrames(1);

@@ -17,7 +17,7 @@ namespace UnityEngine
 
         /// <summary>
         /// Runs that many frames: Start once for each new script, then Update for each, then the
-        /// coroutines whose wait is over.
+        /// coroutines whose wait is over, then LateUpdate for each.
         /// </summary>
         public static void RunFrames(int count)
         {
@@ -42,6 +42,10 @@ namespace UnityEngine
                     {
                         Step(routine);
                     }
+                }
+                foreach (MonoBehaviour script in _scripts.ToArray())
+                {
+                    script.SendMessage("LateUpdate");
                 }
             }
         }

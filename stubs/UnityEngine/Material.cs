@@ -55,8 +55,28 @@ namespace UnityEngine
 
 namespace UnityEngine.UI
 {
+    /// <summary>
+    /// A material set on the image is handed to its renderer at the canvas rebuild that ends the frame.
+    /// </summary>
+    [RequireComponent(typeof(CanvasRenderer))]
     public class Image : MonoBehaviour
     {
-        public Material material;
+        private Material _material;
+        private bool _dirty;
+
+        public Material material
+        {
+            get { return _material; }
+            set { _material = value; _dirty = true; }
+        }
+
+        void LateUpdate()
+        {
+            if (_dirty)
+            {
+                _dirty = false;
+                GetComponent<CanvasRenderer>().SetMaterial(_material, 0);
+            }
+        }
     }
 }

@@ -107,6 +107,7 @@ namespace SoltaVex.FarmingGame
 	    
 	    public virtual void Dispose()
 	    {
+		    MoPubManager.OnSdkInitalizedEvent -= OnSdkInitialized;
 		    MoPubManager.OnRewardedVideoLoadedEvent -= OnRewardedVideoLoaded;
 		    MoPubManager.OnRewardedVideoFailedEvent -= OnRewardedVideoFailed;
 		    MoPubManager.OnRewardedVideoExpiredEvent -= OnRewardedVideoExpired;
@@ -115,6 +116,11 @@ namespace SoltaVex.FarmingGame
 		    MoPubManager.OnRewardedVideoReceivedRewardEvent -= OnRewardedVideoReceivedReward;
 		    MoPubManager.OnRewardedVideoClosedEvent -= OnRewardedVideoClosed;
 		    MoPubManager.OnRewardedVideoLeavingApplicationEvent -= OnRewardedVideoLeavingApplication;
+		    
+		    MoPubManager.OnConsentDialogLoadedEvent -= OnConsentDialogLoaded;
+		    MoPubManager.OnConsentDialogFailedEvent -= OnConsentDialogFailed;
+		    MoPubManager.OnConsentDialogShownEvent -= OnConsentDialogShown;
+		    MoPubManager.OnConsentStatusChangedEvent -= OnConsentStatusChanged;
 
             _loadedAds.Clear();
             _queuedAds.Clear();
@@ -195,7 +201,7 @@ namespace SoltaVex.FarmingGame
 			{
                 Debug.Log("Requesting rewarded video");
 				// Enforce EEA/GDPR flow if needed
-				if (_gdprConsentState == GDPRConsentState.None)
+				if (_gdprConsentState != GDPRConsentState.Finished)
 				{
 					_adRequestedWhenGDPRConsentFlowStarted = adUnitId;
 					EnforceGDPRIfNecessary();
@@ -359,6 +365,8 @@ namespace SoltaVex.FarmingGame
 				buttonTextId = "OK"
 			});
             Debug.Log("Rewarded video failed to play: " + adUnitId);
+			// The unit can no longer be shown, so it must be requested again before the next show.
+			_loadedAds.Remove(adUnitId);
 			if (rewardedAdPlayFailed != null)
 			{
 				rewardedAdPlayFailed(adUnitId);

@@ -19,11 +19,11 @@ namespace SoltaVex.Shaders
         // Use this for initialization
         void Start()
         {
-            GetComponent<Image>().material = grayscaleImageMaterial;
             _renderer = GetComponent<CanvasRenderer>();
             // Instantiating gives each image its own material, so setting the amount here does not
             // change every other image sharing the serialized material.
             grayscaleImageMaterial = Object.Instantiate(grayscaleImageMaterial);
+            GetComponent<Image>().material = grayscaleImageMaterial;
             _renderer.SetMaterial(grayscaleImageMaterial, 0);
         }
 
