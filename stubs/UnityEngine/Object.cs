@@ -116,7 +116,7 @@ namespace UnityEngine
 
         /// <summary>
         /// Calls the script's own method of that name, public or not, as the engine does with Awake, Start,
-        /// Update and OnDestroy.
+        /// Update, LateUpdate and OnDestroy.
         /// </summary>
         internal void SendMessage(string methodName)
         {
