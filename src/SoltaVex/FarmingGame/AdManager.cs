@@ -50,7 +50,7 @@ namespace SoltaVex.FarmingGame
 		private bool _adsSupported = true;
 		
 		// EEA/GDPR consent form related fields
-		private AdManager.GDPRConsentState _gdprConsentState;
+		private GDPRConsentState _gdprConsentState;
 		private string _adRequestedWhenGDPRConsentFlowStarted;
 
 	    public bool adsSupported
